@@ -60,6 +60,7 @@ public class PruvodceTesty : IDisposable
     public void PruvodceNainstalujeVytvoriZastupceASpustiAplikaci()
     {
         Nainstaluj(Volby());
+        Directory.Delete(cil, true);
         Assert.Equal(0, Klikej(Volby(), "NAINSTALOVAT", "DOKONČIT"));
         Assert.Equal(Verze.Cislo, Instalace.NainstalovanaVerze(cil));
         Assert.True(Instalace.AplikaceBezi(cil));
