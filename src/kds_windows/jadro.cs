@@ -20,7 +20,7 @@ internal static class Znacka
     {
         if (logo != null) return logo;
         using (var s = Assembly.GetExecutingAssembly().GetManifestResourceStream("logo.png"))
-        { if (s == null) return null; logo = Image.FromStream(s); }
+        { if (s == null) return null; logo = new Bitmap(Image.FromStream(s)); }
         return logo;
     }
 }
