@@ -173,13 +173,13 @@ internal class Pruvodce : ZnackoveOkno
         }
 
         UkazPrubeh();
-        var hlasit = new Progress<Stav>(ZobrazStav);
+        IProgress<Stav> hlasit = new Progress<Stav>(ZobrazStav);
 
         try
         {
             // Instalace běží mimo vlákno okna, aby okno dál reagovalo.
             await Task.Run(() => Instalace.Proved(volby, (hotovoKusu, celkem, text) =>
-                ((IProgress<Stav>)hlasit).Report(new Stav(hotovoKusu, celkem, text))));
+                hlasit.Report(new Stav(hotovoKusu, celkem, text))));
         }
         catch (Exception e) { UkazChybu(e.Message); return; }
 
